@@ -125,10 +125,10 @@ public class TileUtils
 						{
 							float num = 0;
 							float den = 0;
-							num += c[0][i] * c[0][4];
-							den += c[0][4];
-							num += c[1][i] * c[1][4];
-							den += c[1][4];
+							num += c[0][i] * c[0][3];
+							den += c[0][3];
+							num += c[1][i] * c[1][3];
+							den += c[1][3];
 							hmp[0][i] = num / den;
 						}
 
@@ -140,10 +140,10 @@ public class TileUtils
 						{
 							float num = 0;
 							float den = 0;
-							num += c[2][i] * c[2][4];
-							den += c[2][4];
-							num += c[3][i] * c[3][4];
-							den += c[3][4];
+							num += c[2][i] * c[2][3];
+							den += c[2][3];
+							num += c[3][i] * c[3][3];
+							den += c[3][3];
 							hmp[1][i] = num / den;
 						}
 					}
@@ -190,10 +190,10 @@ public class TileUtils
 						{
 							float num = 0;
 							float den = 0;
-							num += c[0][i] * c[0][4];
-							den += c[0][4];
-							num += c[2][i] * c[2][4];
-							den += c[2][4];
+							num += c[0][i] * c[0][3];
+							den += c[0][3];
+							num += c[2][i] * c[2][3];
+							den += c[2][3];
 							vmp[0][i] = num / den;
 						}
 						
@@ -205,10 +205,10 @@ public class TileUtils
 						{
 							float num = 0;
 							float den = 0;
-							num += c[1][i] * c[1][4];
-							den += c[1][4];
-							num += c[3][i] * c[3][4];
-							den += c[3][4];
+							num += c[1][i] * c[1][3];
+							den += c[1][3];
+							num += c[3][i] * c[3][3];
+							den += c[3][3];
 							vmp[1][i] = num / den;
 						}
 					}
@@ -250,14 +250,14 @@ public class TileUtils
 						{
 							float num = 0;
 							float den = 0;
-							num += c[0][i] * c[0][4];
-							den += c[0][4];
-							num += c[1][i] * c[1][4];
-							den += c[1][4];
-							num += c[2][i] * c[2][4];
-							den += c[2][4];
-							num += c[3][i] * c[3][4];
-							den += c[3][4];
+							num += c[0][i] * c[0][3];
+							den += c[0][3];
+							num += c[1][i] * c[1][3];
+							den += c[1][3];
+							num += c[2][i] * c[2][3];
+							den += c[2][3];
+							num += c[3][i] * c[3][3];
+							den += c[3][3];
 							bop[i] = num / den;
 						}
 					}
