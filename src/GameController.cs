@@ -529,6 +529,7 @@ public class GameController: MonoBehaviour
 								currentLevelParams.seeded = true;
 								levelParams[currentLevel] = currentLevelParams;
 							}
+							currentLevelParams = levelParams[currentLevel];
 							// Reseeding must come before DelayInit so generation and the later
 							// item rolls draw from this level's seed.
 							pr.reseed(levelParams[currentLevel].seed);
