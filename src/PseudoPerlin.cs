@@ -83,7 +83,7 @@ public class PseudoPerlin
 	public byte getValue(int row, int col)
 	{
 		// Out-of-range cells read as 0 rather than throwing.
-		if ( row >= data.Count || col >= data[row].Count || row < 0 || col < 0 )
+		if ( row < 0 || col < 0 || row >= data.Count || col >= data[row].Count )
 		{
 			return 0;
 		}
@@ -92,7 +92,7 @@ public class PseudoPerlin
 
 	public bool isAboveThreshold(int row, int col, byte thresh)
 	{
-		if ( row >= data.Count || col >= data[row].Count || row < 0 || col < 0 )
+		if ( row < 0 || col < 0 || row >= data.Count || col >= data[row].Count )
 		{
 			return false;
 		}
