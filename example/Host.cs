@@ -17,6 +17,7 @@ public class Host
 	public int frameCount;
 
 	HashSet<MonoBehaviour> started = new HashSet<MonoBehaviour>();
+	static Dictionary<string, MethodInfo> messages = new Dictionary<string, MethodInfo>();
 
 	public Host()
 	{
@@ -74,8 +75,13 @@ public class Host
 
 	static void call(MonoBehaviour b, string message)
 	{
-		MethodInfo method = b.GetType().GetMethod(message, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-		if(method != null && method.GetParameters().Length == 0)
+		string key = b.GetType().FullName + "." + message;
+		if(!messages.ContainsKey(key))
+		{
+			messages[key] = b.GetType().GetMethod(message, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, Type.EmptyTypes);
+		}
+		MethodInfo method = messages[key];
+		if(method != null)
 		{
 			method.Invoke(b, null);
 		}

@@ -22,6 +22,14 @@ public class JobTests
 		host.hold("A", 1);
 	}
 
+	static void assertLevel1ItemLiesAt(Host host, int row, int col)
+	{
+		Assert.Equal(1, host.level.getNumItems());
+		Assert.Equal(row, host.level.getItemRowByID(0));
+		Assert.Equal(col, host.level.getItemColByID(0));
+		Assert.False(host.inventory.containsJunk(LEVEL1_ITEM));
+	}
+
 	static void takeExit(Host host, string target)
 	{
 		Play.place(host, host.level.getExitRow(target), host.level.getExitCol(target));
@@ -188,10 +196,7 @@ public class JobTests
 		int row = host.level.getItemRowByID(0);
 		int col = host.level.getItemColByID(0);
 		pickUpLevel1Item(host);
-		Assert.Equal(1, host.level.getNumItems());
-		Assert.Equal(row, host.level.getItemRowByID(0));
-		Assert.Equal(col, host.level.getItemColByID(0));
-		Assert.False(host.inventory.containsJunk(LEVEL1_ITEM));
+		assertLevel1ItemLiesAt(host, row, col);
 	}
 
 	[Fact]
@@ -340,10 +345,7 @@ public class JobTests
 		host.hold("Down", 1);
 		host.hold("Left", 1);
 		host.hold("A", 1);
-		Assert.Equal(1, host.level.getNumItems());
-		Assert.Equal(row, host.level.getItemRowByID(0));
-		Assert.Equal(col, host.level.getItemColByID(0));
-		Assert.False(host.inventory.containsJunk(LEVEL1_ITEM));
+		assertLevel1ItemLiesAt(host, row, col);
 	}
 
 	[Fact]
