@@ -150,13 +150,10 @@ public class Host
 				{
 					c = (char)('0' + level.getWaterDepth(row, col));
 				}
-				for(int i = 0; i < level.getNumExits(); i++)
+				Level.levelExit e = level.getExitAt(row, col);
+				if(e.target != null && !e.hidden)
 				{
-					Level.levelExit e = level.getExitAt(row, col);
-					if(level.getExitRow(i) == row && level.getExitCol(i) == col && !e.hidden)
-					{
-						c = e.direction == Level.exitDirection.up ? '<' : e.direction == Level.exitDirection.down ? '>' : 'E';
-					}
+					c = e.direction == Level.exitDirection.up ? '<' : e.direction == Level.exitDirection.down ? '>' : 'E';
 				}
 				for(int i = 0; i < level.getNumItems(); i++)
 				{
