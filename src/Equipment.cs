@@ -313,6 +313,7 @@ public class Equipment {
 			// Each facing i yaws by 180 - 90*i. The three basic poses then add -10, 0 and +10
 			// degrees, so facing 1 uses 80, 90 and 100.
 			for(int i = 0; i < 4; i++){
+				angles[0] = 0; angles[1] = 0;
 				for(int k = 0; k < 3; k++){
 					angles[2] = (float)(180 - i*90 + (-10 + 10*k));
 					tex = baseItem.getDirtyProjection(axes, angles, VoxelItem.projection_side.top, VoxelItem.projection_angle.pitch_down); 
@@ -326,7 +327,7 @@ public class Equipment {
 
 				// From here on, left and right get separate views with opposite bank and yaw
 				// offsets, one pose column at a time. The angles set here persist into the
-				// following projections.
+				// following projections of this facing.
 				angles[0] = -90; angles[1] = -20; angles[2] = (float)(180 + 45 - 90*i);
 				tex = baseItem.getDirtyProjection(axes, angles, VoxelItem.projection_side.top, VoxelItem.projection_angle.pitch_down); 
 				switch(i){

@@ -91,6 +91,12 @@ public class ItemRuleTests
 			{
 				Assert.True(v.getLatheHeightAvg() > 2 && v.getRadialHeightAvg() > 2);
 			}
+			if(type == Equipment.equipType.axe || type == Equipment.equipType.hammer)
+			{
+				// A later facing's basic poses are only yawed, as the first facing's are.
+				List<VoxelItem.rotation_axis> axes = new List<VoxelItem.rotation_axis> {VoxelItem.rotation_axis.x_right, VoxelItem.rotation_axis.z_towards, VoxelItem.rotation_axis.y_up};
+				assertSamePixels(v.getDirtyProjection(axes, new List<float> {0, 0, 80}, VoxelItem.projection_side.top, VoxelItem.projection_angle.pitch_down), (Texture2D)e.getLeftTex()[1,0]);
+			}
 			// Every facing and pose of both hands has its picture.
 			foreach(Texture[,] hand in new[] {e.getLeftTex(), e.getRightTex()})
 			{
@@ -101,6 +107,6 @@ public class ItemRuleTests
 				}
 			}
 		}
-		Assert.True(seen.Count >= 5);
+		Assert.True(seen.Count >= 5 && (seen.Contains(Equipment.equipType.axe) || seen.Contains(Equipment.equipType.hammer)));
 	}
 }
