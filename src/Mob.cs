@@ -1145,7 +1145,7 @@ public class Mob : MonoBehaviour {
 			}
 
 			//this fixes the double tap when you're not holding any more direcions problem
-			if (state >= 3) { //if player is moving
+			if (state == 3) { //if player is moving
 				// Releasing any direction drops to standing unless another is still held.
 				// Directions no longer held fall back to base speed, so a dash ends once its key
 				// is released.

@@ -174,6 +174,15 @@ public class JobTests
 		Assert.True(shows(host, "Down/Center/Head"));
 		host.hold("B", 1);
 		Assert.True(shows(host, "Down/LeftStep/Head"));
+
+		// Letting go of an arrow does not cut an attack short.
+		host.frames(15);
+		Input.Press("Down");
+		host.frame();
+		host.hold("A", 1);
+		Input.Release("Down");
+		host.frame();
+		Assert.True(shows(host, "Down/RightStep/Head"));
 	}
 
 	[Fact]
