@@ -78,7 +78,9 @@ public class LevelTile : MonoBehaviour {
 	
 	void Deconstruct(){
 		// Destroys every child, not just the quad; iterates backwards by index.
+		// The quad's material was instantiated for it in Construct, so it is destroyed too.
 		for(int k = transform.childCount - 1; k >= 0; k--){
+			Destroy(transform.GetChild(k).gameObject.renderer.material);
 			Destroy(transform.GetChild(k).gameObject);
 		}
 		

@@ -97,6 +97,14 @@ public class JobTests
 		Assert.NotEqual(Play.named("Tile " + wall[0] + "," + wall[1]).GetComponent<LevelTile>().getColor(5, 5),
 			Play.named("Tile " + floor[0] + "," + floor[1]).GetComponent<LevelTile>().getColor(5, 5));
 
+		// A tile out of the camera's view drops its quad and the quad's material.
+		GameObject quad = Play.named("Tile " + up[0] + "," + up[1]).transform.GetChild(0).gameObject;
+		Material material = quad.renderer.material;
+		host.frame();
+		Camera.mainCamera.transform.position += new Vector3(1000, 0, 0);
+		host.frame();
+		Assert.False(quad || material);
+
 		string map = Play.terrain(level);
 		Assert.Equal(map, Play.terrain(Play.start().level));
 	}
