@@ -223,6 +223,7 @@ public class Equipment {
 
 		// HP is set after the metal scaling so the item starts at its scaled maximum.
 		HP = maxHP;
+		speed = speedsum;
 
 		//AoE Textures
 		if(type == equipType.shield){

@@ -1242,9 +1242,7 @@ public class Mob : MonoBehaviour {
 				transform.localPosition = new Vector3 (Mathf.Round (x), Mathf.Round (y), transform.localPosition.z);
 			}
 
-			if (Input.GetButton ("Select")) {
-				// This runs every frame the button is held, not once per press, so a held button
-				// flips mobility on every frame.
+			if (Input.GetButtonDown ("Select")) {
 				if (mobility == 1) {
 					mobility = 5;
 				} else {

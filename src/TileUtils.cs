@@ -365,14 +365,14 @@ public class TileUtils
 					// inverse mapping that leaves no holes.
 					a -= an;
 					n = Mathf.RoundToInt( m*Mathf.Cos(a)+7.5f );
-					// C# % keeps the sign, so negative coordinates stay negative even with wrap.
+					// C# % keeps the sign, so 16 is added back to wrap negative coordinates.
 					if ( wrap )
-						n %= 16;
+						n = (n%16+16)%16;
 					else
 						doPix = doPix && ( n >= 0 && n < 16 );
 					l = Mathf.RoundToInt( -m*Mathf.Sin(a)+7.5f );
 					if ( wrap )
-						l %= 16;
+						l = (l%16+16)%16;
 					else
 						doPix = doPix && ( l >= 0 && l < 16 );
 					break;
@@ -414,7 +414,7 @@ public class TileUtils
 			for ( int col = 0; col < 16; col++ )
 			{
                 if (wrap || ( col - x <= 15 && col - x >= 0 && row - y <= 15 && row - y >= 0 ))
-				    result.SetPixel(col,row,source.GetPixel((col-x)%16,(row-y)%16));
+				    result.SetPixel(col,row,source.GetPixel(((col-x)%16+16)%16,((row-y)%16+16)%16));
 				else
 					result.SetPixel(col,row,statpix);
 			}
