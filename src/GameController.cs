@@ -185,7 +185,7 @@ public class GameController: MonoBehaviour
 		
 		label.AddComponent<TileTextBox>();
 
-		cornerLabel = label.GetComponent<TileTextBox>() as TileTextBox;
+		cornerLabel = label.GetComponent<TileTextBox>();
 		
 		pr = new PseudoRandom();
 		pr.Init(0);
@@ -241,7 +241,7 @@ public class GameController: MonoBehaviour
 		}
 
 		//Load in shadow
-		Texture shadow = (Resources.Load("data/sprites/shadow", typeof(Texture)) as Texture) as Texture;
+		Texture shadow = Resources.Load("data/sprites/shadow", typeof(Texture)) as Texture;
 		shadow.filterMode = FilterMode.Point;
 		shadow.wrapMode = TextureWrapMode.Repeat;
 
@@ -421,26 +421,25 @@ public class GameController: MonoBehaviour
 				possiblePCs[currentPC].GetComponent<Mob>().setPos(16*level.getExitCol(previousLevel), 16*level.getExitRow(previousLevel));
 				
 				// waste a seed and re-seed after generating a bunch of stuff
-				ulong dummy = pr.rand();
-				dummy = pr.rand();
+				pr.rand();
+				pr.rand();
 				
 				// Takes the number after "Level" as the item count, so "Level7" spawns 7 items.
 				// Names with nothing numeric there, such as "Town", fail TryParse, leave 0 and
 				// spawn none.
-				string s = currentLevel.Substring(5);
-				int result = 0;
-				Int32.TryParse(s, out result);
+				int numItems = 0;
+				Int32.TryParse(currentLevel.Substring(5), out numItems);
 				
-				for(int i = 0; i < result; i++)
+				for(int i = 0; i < numItems; i++)
 				{
-					VoxelItem ring = new VoxelItem();
-					ring.Init(pr);
+					VoxelItem item = new VoxelItem();
+					item.Init(pr);
 
 					// Items already in the inventory are not placed again, so revisiting a level
 					// does not duplicate what was collected.
-					if(!inventory.containsJunk(ring))
+					if(!inventory.containsJunk(item))
 					{
-						level.addItem(ring);
+						level.addItem(item);
 					}
 				}
 				
