@@ -35,7 +35,7 @@ public class Equipment {
 		baseItem = v;
 
 		//Type selection
-		if(baseItem.getLength() <= 5 && Mathf.Min((int)baseItem.getLatheHeightMax(), (int)baseItem.getRadialHeightAvg()) >= baseItem.getLength()/2){
+		if(baseItem.getLength() <= 5 && Mathf.Min(baseItem.getLatheHeightMax(), (int)baseItem.getRadialHeightAvg()) >= baseItem.getLength()/2){
 			type = equipType.shield;
 		} else if(baseItem.getLatheHeightSpan() > 2 && baseItem.getLatheHeightAvg() <= 3 && baseItem.getRadialHeightAvg() >= baseItem.getLatheHeightAvg()){
 			if(baseItem.getRadialHeightSpan() > 4 || baseItem.getRadialSpikeWidth() < 4){
@@ -79,7 +79,7 @@ public class Equipment {
 		// wider than 16, and each slice adds 16 minus its cross-section. For example, tip slices
 		// of 1, 4, 9 and then 20 give 15+12+7 = 34.
 		for(int i = baseItem.getLength()-1; i >= 0 && i >= baseItem.getLength()-4 && baseItem.getCrossSection((byte)i)<= 16; i--){
-			pierce += (16 - (int)baseItem.getCrossSection((byte)i));
+			pierce += (16 - baseItem.getCrossSection((byte)i));
 		}
 		// Scales the raw sum to a 0..128 range. The most the loop can add is 4*16 = 64, and
 		// 64*128/48 = 170. The example above gives 34*128/48 = 90 (integer division).
@@ -232,7 +232,7 @@ public class Equipment {
 			// The shield is only yawed. The view at step f is f*15 degrees, so case 6 is 90
 			// degrees. One rendered view can fill several facing and pose cells.
 			for(int f = 0; f < 24; f++){
-				angles[0] = (float)(f*15);
+				angles[0] = f*15;
 				tex = baseItem.getDirtyProjection(axes, angles, VoxelItem.projection_side.top, VoxelItem.projection_angle.pitch_down); 
 				switch(f){
 				case 0: 
@@ -316,7 +316,7 @@ public class Equipment {
 			for(int i = 0; i < 4; i++){
 				angles[0] = 0; angles[1] = 0;
 				for(int k = 0; k < 3; k++){
-					angles[2] = (float)(180 - i*90 + (-10 + 10*k));
+					angles[2] = 180 - i*90 + (-10 + 10*k);
 					tex = baseItem.getDirtyProjection(axes, angles, VoxelItem.projection_side.top, VoxelItem.projection_angle.pitch_down); 
 					switch(i){
 					case 0: leftTex[0,k] = tex;rightTex[0,k] = tex;break;
@@ -329,7 +329,7 @@ public class Equipment {
 				// From here on, left and right get separate views with opposite bank and yaw
 				// offsets, one pose column at a time. The angles set here persist into the
 				// following projections of this facing.
-				angles[0] = -90; angles[1] = -20; angles[2] = (float)(180 + 45 - 90*i);
+				angles[0] = -90; angles[1] = -20; angles[2] = 180 + 45 - 90*i;
 				tex = baseItem.getDirtyProjection(axes, angles, VoxelItem.projection_side.top, VoxelItem.projection_angle.pitch_down); 
 				switch(i){
 					case 0: leftTex[0,3] = tex; break;
@@ -337,7 +337,7 @@ public class Equipment {
 					case 2: leftTex[2,3] = tex; break;
 					default: leftTex[3,3] = tex; break;
 				}
-				angles[1] = 20; angles[2] = (float)(180 - 45 - 90*i);
+				angles[1] = 20; angles[2] = 180 - 45 - 90*i;
 				tex = baseItem.getDirtyProjection(axes, angles, VoxelItem.projection_side.top, VoxelItem.projection_angle.pitch_down); 
 				switch(i){
 					case 0: rightTex[0,3] = tex; break;
@@ -346,7 +346,7 @@ public class Equipment {
 					default: rightTex[3,3] = tex; break;
 				}
 
-				angles[0] = 0; angles[1] = -90; angles[2] = (float)(180 + 75 - 90*i);
+				angles[0] = 0; angles[1] = -90; angles[2] = 180 + 75 - 90*i;
 				tex = baseItem.getDirtyProjection(axes, angles, VoxelItem.projection_side.top, VoxelItem.projection_angle.pitch_down); 
 				switch(i){
 					case 0: leftTex[0,4] = tex; break;
@@ -354,7 +354,7 @@ public class Equipment {
 					case 2: leftTex[2,4] = tex; break;
 					default: leftTex[3,4] = tex; break;
 				}
-				angles[1] = 90; angles[2] = (float)(180 - 75  - 90*i);
+				angles[1] = 90; angles[2] = 180 - 75  - 90*i;
 				tex = baseItem.getDirtyProjection(axes, angles, VoxelItem.projection_side.top, VoxelItem.projection_angle.pitch_down); 
 				switch(i){
 					case 0: rightTex[0,4] = tex; break;
@@ -363,7 +363,7 @@ public class Equipment {
 					default: rightTex[3,4] = tex; break;
 				}
 
-				angles[0] = 0; angles[1] = -100; angles[2] = (float)(180 - 5 - 90*i);
+				angles[0] = 0; angles[1] = -100; angles[2] = 180 - 5 - 90*i;
 				tex = baseItem.getDirtyProjection(axes, angles, VoxelItem.projection_side.top, VoxelItem.projection_angle.pitch_down); 
 				switch(i){
 					case 0: leftTex[0,5] = tex; break;
@@ -371,7 +371,7 @@ public class Equipment {
 					case 2: leftTex[2,5] = tex; break;
 					default: leftTex[3,5] = tex; break;
 				}
-				angles[1] = 100; angles[2] = (float)(180 + 5  - 90*i);
+				angles[1] = 100; angles[2] = 180 + 5  - 90*i;
 				tex = baseItem.getDirtyProjection(axes, angles, VoxelItem.projection_side.top, VoxelItem.projection_angle.pitch_down); 
 				switch(i){
 					case 0: rightTex[0,5] = tex; break;
@@ -392,8 +392,8 @@ public class Equipment {
 			// bank angle flips sign between them, for example 45 for j = 0 and -45 for j = 1.
 			for(int j = 0; j < 2; j++){
 				for(int i = 0; i < 4; i++){
-					angles[0] = -45; angles[1] = (float)(45 - 90*j);
-					angles[2] = (float)(180 - 90*i);
+					angles[0] = -45; angles[1] = 45 - 90*j;
+					angles[2] = 180 - 90*i;
 					tex = baseItem.getDirtyProjection(axes, angles, VoxelItem.projection_side.top, VoxelItem.projection_angle.pitch_down); 
 
 					switch(i){
@@ -410,8 +410,8 @@ public class Equipment {
 						if(j > 0){rightTex[3,2] = tex;}else{leftTex[3,0] = tex;} break;
 					}
 
-					angles[0] = -40; angles[1] = (float)(30 - 60*j);
-					angles[2] = (float)(180 - 90*i);
+					angles[0] = -40; angles[1] = 30 - 60*j;
+					angles[2] = 180 - 90*i;
 					tex = baseItem.getDirtyProjection(axes, angles, VoxelItem.projection_side.top, VoxelItem.projection_angle.pitch_down); 
 					switch(i){
 					case 0: 
@@ -428,8 +428,8 @@ public class Equipment {
 						break;
 					}
 
-					angles[0] = -30; angles[1] = (float)(0);
-					angles[2] = (float)(180 - 90*i);
+					angles[0] = -30; angles[1] = 0;
+					angles[2] = 180 - 90*i;
 					tex = baseItem.getDirtyProjection(axes, angles, VoxelItem.projection_side.top, VoxelItem.projection_angle.pitch_down); 
 					switch(i){
 					case 0:
@@ -447,7 +447,7 @@ public class Equipment {
 							// The sword thrust poses twist the yaw by 30 degrees per step. For
 							// facing 0 this gives 180, 150 and 120.
 							angles[0] = -(5*k); angles[1] = (90 - 180*j);
-							angles[2] = (float)(180 - 90*i - 30*k);
+							angles[2] = 180 - 90*i - 30*k;
 							tex = baseItem.getDirtyProjection(axes, angles, VoxelItem.projection_side.top, VoxelItem.projection_angle.pitch_down); 
 							switch(i){
 							case 0: if(j > 0){rightTex[0,3+k] = tex;}else{leftTex[0,3+k] = tex;} break;
@@ -459,7 +459,7 @@ public class Equipment {
 					}else{
 						for(int k = 0; k < 3; k++){
 							angles[0] = (-90 + 30*k); angles[1] = (0);
-							angles[2] = (float)(180 - 90*i);
+							angles[2] = 180 - 90*i;
 							tex = baseItem.getDirtyProjection(axes, angles, VoxelItem.projection_side.top, VoxelItem.projection_angle.pitch_down); 
 							switch(i){
 							case 0: if(j > 0){rightTex[0,3+k] = tex;}else{leftTex[0,3+k] = tex;} break;
@@ -482,7 +482,7 @@ public class Equipment {
 			for(int i = 0; i < 4; i++){
 				for(int k = 0; k < 3; k++){
 					angles[0] = 90+k*15;
-					angles[2] = (float)(180 - 90*i);
+					angles[2] = 180 - 90*i;
 					tex = baseItem.getDirtyProjection(axes, angles, VoxelItem.projection_side.top, VoxelItem.projection_angle.pitch_down);
 					switch(i){
 					// The right-hand columns are stored in reverse order, so right column 2 holds
@@ -495,7 +495,7 @@ public class Equipment {
 				}
 				if(type == equipType.javelin){
 					angles[0] =0; 
-					angles[2] = (float)(180 - 90*i);
+					angles[2] = 180 - 90*i;
 					tex = baseItem.getDirtyProjection(axes, angles, VoxelItem.projection_side.top, VoxelItem.projection_angle.pitch_down);
 					// The javelin reuses one straight view for all three throw poses on both
 					// hands.
@@ -512,7 +512,7 @@ public class Equipment {
 					angles[0] = 0;
 					for(int k = 0; k < 2; k++){
 						for(int j = 0; j < 3; j++){
-							angles[2] = (float)(90 - 90*i + 180*k);
+							angles[2] = 90 - 90*i + 180*k;
 							// The left hand subtracts the swing offset and the right hand adds it,
 							// so the two swings mirror each other. For facing 0 and j = 0 this
 							// gives 105 on the left and 255 on the right.
