@@ -345,7 +345,7 @@ public class Inventory : MonoBehaviour
 					// The slide lasts 15 ticks of gc time: at tick 6, pl=0.4 and
 					// y=floor(-540*0.6)=-324. The state only changes once pl goes past 1, so the
 					// first tick at or after 15 completes the open.
-					float pl = (float)ticks/15f;
+					float pl = ticks/15f;
 					if(pl > 1)
 					{
 						pl = 1;
@@ -544,7 +544,7 @@ public class Inventory : MonoBehaviour
 			case inventoryState.closing:
 				{
 					ulong ticks = gc.getTime() - transitionStart;
-					float pl = (float)ticks/15f;
+					float pl = ticks/15f;
 					if(pl > 1)
 					{
 						pl = 1;
