@@ -25,7 +25,7 @@ public class Mob : MonoBehaviour {
 
 	int mobility;
 
-	GameController GC;
+	GameController gc;
 
 	//x = dir, y = frame
 	Texture[,] HeadTex;
@@ -53,8 +53,8 @@ public class Mob : MonoBehaviour {
 	/// This must run before any setter or Update: it creates the seven part quads and the shadow
 	/// quad they all use. Quad i sits at z = (i+1)×0.1 behind the shadow at z = 0.
 	/// </summary>
-	public void Init(int _x, int _y,GameController _GC){
-		GC = _GC;
+	public void Init(int _x, int _y,GameController _gc){
+		gc = _gc;
 
 		direction = 2;
 		state = 1;
@@ -187,8 +187,8 @@ public class Mob : MonoBehaviour {
 		recomputeVisual ();
 	}
 
-	public void setController(GameController _GC){
-		GC = _GC;
+	public void setController(GameController _gc){
+		gc = _gc;
 	}
 
 	public void setPos(int _x, int _y){
@@ -974,7 +974,7 @@ public class Mob : MonoBehaviour {
 
 		// Tile lookup uses the rounded on-screen position plus half a 16-pixel tile, so the
 		// sprite's centre picks the tile. A position of (100, 40) reads row 3, column 6.
-		int waterDepth = GC.getLevel().getWaterDepth(Mathf.FloorToInt((transform.localPosition.y + 8) / 16f),Mathf.FloorToInt((transform.localPosition.x + 8) / 16f));
+		int waterDepth = gc.getLevel().getWaterDepth(Mathf.FloorToInt((transform.localPosition.y + 8) / 16f),Mathf.FloorToInt((transform.localPosition.x + 8) / 16f));
 
 		//transfer parts of the body list to the legs if the bottom of our guy is in the water
 		for (int i = 4; i > 0; i--) {
@@ -1072,7 +1072,7 @@ public class Mob : MonoBehaviour {
 
 	// Update is called once per frame
 	void Update (){
-		if (GC.getState () == GameController.gameState.playing) {
+		if (gc.getState () == GameController.gameState.playing) {
 			int oldFrame = frame;  //if you're never updating frame, then time isn't actually being measured...
 
 			// frame is derived from elapsed action time, not counted per Update, so it restarts at
@@ -1129,7 +1129,7 @@ public class Mob : MonoBehaviour {
 						// A double tap doubles speed in that direction only and resets the other
 						// directions, so only one dash axis is active. 16/96 gives a 0.167 s
 						// stride, against 6/48 = 0.125 s when walking.
-						if (GC.seenDoubleTap (inputNames [t])) {
+						if (gc.seenDoubleTap (inputNames [t])) {
 							for (int u = 0; u < 4; u++) {
 								dirSpeed [u] = speed;
 							}
@@ -1169,7 +1169,7 @@ public class Mob : MonoBehaviour {
 			float hitboxT = y + hitbox.yMin;
 			float hitboxB = y + hitbox.yMax;
 
-			Level level = GC.getLevel();
+			Level level = gc.getLevel();
 
 			int waterDepth = level.getWaterDepth((int)((transform.localPosition.y + 8) / 16f),(int)((transform.localPosition.x + 8) / 16f));
 			if (waterDepth < 0) {
