@@ -22,8 +22,8 @@ public class TileFont {
                 chars[i].wrapMode = TextureWrapMode.Clamp;
                 chars[i].filterMode = FilterMode.Point;
                 chars[i].LoadImage( resource.bytes );
-                bool trans = false;
-                bool collum = false;
+                bool opaqueSeen = false;
+                bool opaqueColumn = false;
                 byte pixels = 0;
                 bool found = false;
                 // Counts columns up to and including the first empty column after the glyph's
@@ -31,28 +31,28 @@ public class TileFont {
                 // of spacing.
                 for ( int j = 0; j < chars[i].width && !found; j++ )
                 {
-                    collum = false;
+                    opaqueColumn = false;
                     for ( int k = 0; k < chars[i].height; k++ )
                     {
                         Color color = chars[i].GetPixel(j,k);
-                        if (!trans)
-                            trans = trans || color.a > 0;
-                        collum = collum || color.a > 0;
+                        if (!opaqueSeen)
+                            opaqueSeen = opaqueSeen || color.a > 0;
+                        opaqueColumn = opaqueColumn || color.a > 0;
                     }
                     pixels++;
-                    if ( trans )
+                    if ( opaqueSeen )
                     {
-                        if ( !collum )
+                        if ( !opaqueColumn )
                         {
                             found = true;
                         }
-                        collum = false;
+                        opaqueColumn = false;
                     }
 
 
                 }
 
-                if (trans)
+                if (opaqueSeen)
                 {
                     widths[i] = pixels;
                 } else if (i == 10 || i == 13)
