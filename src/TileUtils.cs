@@ -84,20 +84,20 @@ public class TileUtils
 
 		Color[] c = new Color[4];
 
-		Color statpix = Color.white;
+		Color transparent = Color.white;
 
 		Color[] hmp = new Color[2];
 		Color[] vmp = new Color[2];
 		Color bop = Color.white;
 
-		statpix = Color.white;
-		statpix.a = 0;
+		transparent = Color.white;
+		transparent.a = 0;
 		
 		for ( int row = 0; row < 16; row++ )
 		{
 			for ( int col = 0; col < 16; col++ )
 			{
-				result.SetPixel(col,row,statpix);
+				result.SetPixel(col,row,transparent);
 			}
 		}
 		
@@ -313,7 +313,7 @@ public class TileUtils
 		result.filterMode = source.filterMode;
 		result.wrapMode = source.wrapMode;
 
-		Color statpix;
+		Color transparent;
 		float a, m, an;
 		
 		int n, l;
@@ -325,13 +325,13 @@ public class TileUtils
 		else
 			an = angle*Mathf.Deg2Rad;
 
-		statpix = Color.white;
-		statpix.a = 0;
+		transparent = Color.white;
+		transparent.a = 0;
 		for ( int row = 0; row < 16; row++ )
 		{
 			for ( int col = 0; col < 16; col++ )
 			{
-				result.SetPixel(col,row,statpix);
+				result.SetPixel(col,row,transparent);
 			}
 		}
 
@@ -406,8 +406,8 @@ public class TileUtils
 		result.filterMode = source.filterMode;
 		result.wrapMode = source.wrapMode;
 
-		Color statpix = Color.white;
-		statpix.a = 0;
+		Color transparent = Color.white;
+		transparent.a = 0;
 
 		for ( int row = 0; row < 16; row++ )
 		{
@@ -416,7 +416,7 @@ public class TileUtils
                 if (wrap || ( col - x <= 15 && col - x >= 0 && row - y <= 15 && row - y >= 0 ))
 				    result.SetPixel(col,row,source.GetPixel(((col-x)%16+16)%16,((row-y)%16+16)%16));
 				else
-					result.SetPixel(col,row,statpix);
+					result.SetPixel(col,row,transparent);
 			}
 		}
 		
