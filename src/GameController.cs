@@ -177,7 +177,7 @@ public class GameController: MonoBehaviour
 		dialogFont = new TileFont();
 		dialogFont.LoadFont("stillalive");
 		
-		GameObject label = new GameObject("test text");
+		GameObject label = new GameObject("Corner Label");
 		label.transform.localEulerAngles = Vector3.zero;
 		label.transform.parent = Camera.mainCamera.transform;
 		label.transform.localPosition = new Vector3(-240, 135, 1);

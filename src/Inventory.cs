@@ -68,7 +68,7 @@ public class Inventory : MonoBehaviour
 		characterPane = TileUtils.NewTile(64, 64, transform, true, Color.white);
 		characterPane.transform.localPosition = new Vector3(-96f,-68f,0f);
 		characterPane.renderer.material.mainTexture = gc.getPortrait("Martha");
-		characterPane.name = "Invetory Portrait Pane";
+		characterPane.name = "Inventory Portrait Pane";
 
 		//parts pane
 		workbenchPane = TileUtils.NewTile(48, 152, transform, false, new Color(0.6f, 0.4f, 0f, 1f));
