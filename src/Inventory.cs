@@ -142,7 +142,7 @@ public class Inventory : MonoBehaviour
 		//seed all the upper slots
 		float startX = junkPane.transform.position.x;
 		float startY = junkPane.transform.position.y;
-		for(int i = 0; i < 16; i++)
+		for(int i = 0; i < junk.Length; i++)
 		{
 			int x = i % 8;
 			int y = i / 8;
@@ -160,7 +160,7 @@ public class Inventory : MonoBehaviour
 			junk[i].preview.renderer.enabled = false;
 		}
 		//establish the layout of the upper slots, arrows and wrapping
-		for(int i = 0; i < 16; i++)
+		for(int i = 0; i < junk.Length; i++)
 		{
 			int x = i%8;
 			int y = i/8;
@@ -415,7 +415,7 @@ public class Inventory : MonoBehaviour
 							currentTarget.contents = auxTarget.contents;
 							auxTarget.contents = tmp;
 							//equip the new item
-							for(int n = 0; n < 2; n++)
+							for(int n = 0; n < equip.Length; n++)
 							{
 								if(auxTarget == equip[n] || currentTarget == equip[n])
 								{
@@ -484,7 +484,7 @@ public class Inventory : MonoBehaviour
 				
 				//Load the item previews for all the junk
 				int jCount = (int)(gc.getTime()/5 % 8) + 14;
-				for(int n = 0; n < 16; n++)
+				for(int n = 0; n < junk.Length; n++)
 				{
 					if(junk[n].contents == null)
 					{
@@ -501,7 +501,7 @@ public class Inventory : MonoBehaviour
 					}
 				}
 
-				for(int n = 0; n < 2; n++)
+				for(int n = 0; n < equip.Length; n++)
 				{
 					if(equip[n].contents == null)
 					{
