@@ -3,8 +3,8 @@ using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
-// One short test a job, each through GameController as the host joins it.
-public class JobTests
+// What the player does, a short test each, through GameController as the host joins it.
+public class GameTests
 {
 	static void openInventory(Host host)
 	{
